@@ -1,0 +1,6 @@
+namespace Quavilor.SecondScreen.Device
+{
+    public class SecondScreenDevice
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Quavilor.SecondScreen.Display
+{
+    public enum DisplayMode
+    {
+        Duplicate,
+        Extend
+    }
+}

@@ -1,0 +1,6 @@
+namespace Quavilor.SecondScreen.Display
+{
+    public class DisplayMonitorInfo
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Quavilor.SecondScreen.Input
+{
+    public enum MouseCursorType
+    {
+        Arrow,
+        IBeam,
+        Hand
+    }
+}

@@ -1,0 +1,11 @@
+namespace Quavilor.SecondScreen.Projection
+{
+    public enum ConnectionState
+    {
+        Disconnected,
+        Connecting,
+        Connected,
+        ActiveConnected,
+        InactiveConnected
+    }
+}

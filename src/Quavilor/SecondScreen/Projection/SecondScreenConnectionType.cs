@@ -1,0 +1,9 @@
+namespace Quavilor.SecondScreen.Projection
+{
+    public enum SecondScreenConnectionType
+    {
+        Miracast,
+        Usb,
+        LocalPc
+    }
+}
