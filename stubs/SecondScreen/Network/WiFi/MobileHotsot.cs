@@ -1,0 +1,10 @@
+// Stand-in for the Windows mobile hotspot: the call is only logged.
+using Quavilor.SecondScreen.Diagnostics;
+
+namespace Quavilor.SecondScreen.Network.WiFi
+{
+    public static class MobileHotsot
+    {
+        public static void TurnOffMobileHotspot() => Log.Write("(+)");
+    }
+}
