@@ -180,6 +180,14 @@ namespace Quavilor.SecondScreen.Tests
         }
 
         [Fact]
+        public void LaunchUriReportsAMalformedUriAsNotLaunched()
+        {
+            host.LaunchUri("not a uri");
+
+            Assert.Equal(new[] { "LaunchUri : (+)", "LaunchUri : isSuccess = False" }, Logged());
+        }
+
+        [Fact]
         public void RequestsReachTheirServices()
         {
             host.RequestIpc(3, "{\"id\":1}");

@@ -247,8 +247,8 @@ namespace Quavilor.SecondScreenDesktop.AppService
         {
             Log.Write("(+)", nameof(LaunchUri));
             // Launcher returns false, without throwing, when nothing handles the URI, so the
-            // result is only logged; a malformed string throws in the Uri constructor.
-            bool isSuccess = await Launcher.LaunchUriAsync(new Uri(uriString));
+            // result is only logged; a string that is no absolute URI is not launched and logs false.
+            bool isSuccess = Uri.TryCreate(uriString, UriKind.Absolute, out Uri uri) && await Launcher.LaunchUriAsync(uri);
             Log.Write("isSuccess = " + isSuccess, nameof(LaunchUri));
         }
 
