@@ -395,7 +395,8 @@ namespace SecondScreenDesktop
         {
             Log.Write("(+) isOn = " + isOn);
 
-            if (isOn)
+            // Like InitializeMcf, the advertiser starts only for signed-in users.
+            if (isOn && SignedInStatus)
             {
                 StartMcfAdvertiser();
             }
