@@ -167,14 +167,14 @@ namespace SecondScreenDesktop
 
             try
             {
-                var array = Process.GetProcessesByName(SecondScreenProcessName);
+                var processes = Process.GetProcessesByName(SecondScreenProcessName);
 
-                if (array == null)
+                if (processes == null)
                 {
                     return;
                 }
 
-                if (!array.Any())
+                if (!processes.Any())
                 {
                     return;
                 }
@@ -466,13 +466,13 @@ namespace SecondScreenDesktop
             // DeviceFamilyVersion packs four 16-bit fields into one ulong, major in the top 16
             // bits and revision in the bottom 16, so a plain numeric comparison orders versions
             // correctly.
-            var currrent = ulong.Parse(Windows.System.Profile.AnalyticsInfo.VersionInfo.DeviceFamilyVersion);
+            var current = ulong.Parse(Windows.System.Profile.AnalyticsInfo.VersionInfo.DeviceFamilyVersion);
             var supported = 0x000A0000585D0000;
-            Log.Write($"currentVersion = {currrent}, supportedVersion = {supported}");
+            Log.Write($"currentVersion = {current}, supportedVersion = {supported}");
 
             // The comparison is strict, so a device on exactly the supported version returns false
             // and screen-off handling is skipped.
-            if (currrent > (ulong)supported)
+            if (current > (ulong)supported)
             {
                 return true;
             }
