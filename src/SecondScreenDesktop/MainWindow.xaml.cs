@@ -113,7 +113,7 @@ namespace SecondScreenDesktop
             DisplayStateNotification.DisplayStateChanged += DisplayStateNotification_DisplayStateChanged;
             WiFiInterface.Current.WiFiRadioStateChanged += Current_WiFiRadioStateChanged;
 
-            SecondScreenAnalytics.Initialze();
+            SecondScreenAnalytics.Initialize();
 
             // When USB is enabled at startup, the device count is taken and the config file is
             // uploaded if any MTP devices are present.
@@ -710,7 +710,7 @@ namespace SecondScreenDesktop
         private void DisconnectTabletWiFi()
         {
             ScreenSaver.Current.StopToastNotificationTimer();
-            ScreenSaver.Current.DisconnnectTabletWiFi();
+            ScreenSaver.Current.DisconnectTabletWiFi();
             SecondScreenDesktopCallback.Current.OnMccStatusUpdated(false);
             // Clearing the toast history removes the notification that triggered the disconnect.
             ToastNotificationManager.History.Clear();

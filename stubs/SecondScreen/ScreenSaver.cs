@@ -49,6 +49,6 @@ namespace Quavilor.SecondScreen
 
         public void StopToastNotificationTimer() => Log.Write("(+)");
 
-        public void DisconnnectTabletWiFi() => Log.Write("(+)");
+        public void DisconnectTabletWiFi() => Log.Write("(+)");
     }
 }

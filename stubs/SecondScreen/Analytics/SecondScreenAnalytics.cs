@@ -5,6 +5,6 @@ namespace Quavilor.SecondScreen.Analytics
 {
     public static class SecondScreenAnalytics
     {
-        public static void Initialze() => Log.Write("(+)");
+        public static void Initialize() => Log.Write("(+)");
     }
 }

@@ -203,7 +203,7 @@ namespace Quavilor.SecondScreenDesktop.AppService
 
         public void TurnOffMobileHotspot()
         {
-            MobileHotsot.TurnOffMobileHotspot();
+            MobileHotspot.TurnOffMobileHotspot();
         }
 
         public bool IsUsbDriverInstalled()

@@ -3,7 +3,7 @@ using Quavilor.SecondScreen.Diagnostics;
 
 namespace Quavilor.SecondScreen.Network.WiFi
 {
-    public static class MobileHotsot
+    public static class MobileHotspot
     {
         public static void TurnOffMobileHotspot() => Log.Write("(+)");
     }
