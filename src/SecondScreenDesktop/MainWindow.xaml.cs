@@ -438,7 +438,7 @@ namespace SecondScreenDesktop
         {
             if (IsAllowScreenOffSupportedOsVersion())
             {
-                Quavilor.SecondScreen.ScreenSaver.Current.PreventScreenOff();
+                ScreenSaver.Current.PreventScreenOff();
             }
         }
 
@@ -457,7 +457,7 @@ namespace SecondScreenDesktop
         {
             if (IsAllowScreenOffSupportedOsVersion())
             {
-                Quavilor.SecondScreen.ScreenSaver.Current.AllowScreenOff();
+                ScreenSaver.Current.AllowScreenOff();
             }
         }
 
@@ -507,7 +507,7 @@ namespace SecondScreenDesktop
         {
             Log.Write("(+)");
 
-            Quavilor.SecondScreen.ScreenSaver.Current.SendCursor(cursorType);
+            ScreenSaver.Current.SendCursor(cursorType);
         }
 
         protected override async void OnClosed(EventArgs e)
